@@ -54,7 +54,7 @@ namespace MESConnection
                 string[] arr = new string[7];
 
 				string[] strArr = str.Split(';');
-				for(int i= 0; i< strArr.Length; i++)
+				for(int i= 0; i< strArr.Length && i < 7; i++)
 			  {
 					arr[i] = strArr[i];
 			  }

@@ -48,16 +48,16 @@ public class MESTests
         foreach (string ip in MES.GetClientLocalIPv4AddressList())
             Sql("insert into terminal values (@ip, 'T01')", ip);
         Assert.Equal("OK", mes.Get_ATE("SN1", "PASS;1.25", ""));
-        Assert.Equal("SN1|PASS;1.25;;;;;|T01", Sql("select group_concat(concat_ws('|', sitem, fields, terminalid)) from ate_log", null));
+        Assert.Equal("OK", mes.Get_ATE("SN2", "1;2;3;4;5;6;7;8", ""));
+        Assert.Equal("SN1|PASS;1.25;;;;;|T01,SN2|1;2;3;4;5;6;7|T01", Sql("select group_concat(concat_ws('|', sitem, fields, terminalid) order by sitem) from ate_log", null));
     }
 
     [Fact]
-    public void GetAteAnswersNgWithoutTerminalOrWithTooManyFields()
+    public void GetAteAnswersNgWithoutTerminal()
     {
         MES mes = Connect("127.0.0.1");
         Sql("delete from terminal", null);
         Assert.Equal("NG,NOT TerminalID", mes.Get_ATE("SN1", "PASS", ""));
-        Assert.StartsWith("NG;Get_ATE Fail;", mes.Get_ATE("SN1", "1;2;3;4;5;6;7;8", ""));
     }
 
     [Fact]
