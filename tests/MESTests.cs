@@ -53,11 +53,12 @@ public class MESTests
     }
 
     [Fact]
-    public void GetAteAnswersNgWithoutTerminal()
+    public void GetAteAnswersNgWithoutTerminalOrOnFailure()
     {
         MES mes = Connect("127.0.0.1");
         Sql("delete from terminal", null);
         Assert.Equal("NG,NOT TerminalID", mes.Get_ATE("SN1", "PASS", ""));
+        Assert.StartsWith("NG;Get_ATE Fail;", mes.Get_ATE("SN1", null, ""));
     }
 
     [Fact]
